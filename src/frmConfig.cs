@@ -10,15 +10,10 @@ using System.Windows.Forms;
 using Kcms.Models;
 using Kcms.Functions;
 using Kcms.Dialog;
-using Kcms.Exceptions;
-using Kcms.Report;
 using Kcms.Forms;
-using Kcms.Forms.PrintPreview;
-using Kcms.Help;
 using Kcms.LogEvents;
 using Kcms.Security;
 using Kcms.Sql_Assistant;
-using Kcms.Controls.MaskEdit;
 
 namespace SGU
 {

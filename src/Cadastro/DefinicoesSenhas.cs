@@ -409,8 +409,8 @@ public class DefinicoesSenhas : System.Windows.Forms.Form
 							// 'S' makes the user confirm or change this password at the next
 							// login.
 							Global.sa.AddField("DEF_PWD_ONLOGIN", "S");
-							Global.sa.AddField("DTALTER", Kcms.Database.enmTypeDateField.DateOnly, hoje);
-							Global.sa.AddField("HRALTER", Kcms.Database.enmTypeDateField.OnlyTime, hoje);
+							Global.sa.AddField("DTALTER", Kcms.Database.enmTypeDateField.Date, hoje);
+							Global.sa.AddField("HRALTER", Kcms.Database.enmTypeDateField.Time, hoje);
 							Global.sa.AddField("ENVIADO", "N");
 
 							// iUser is an int, so this filter holds only digits and limits the

@@ -9,7 +9,7 @@ namespace SGU.Config
         public int CodProfile;
         public string Profile;
         private System.Windows.Forms.Label lblCodProfile;
-        private Kcms.Controls.talsatorTextBox txtProfile;
+        private Kcms.Controls.kcmTextBox txtProfile;
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Label label1;
 
@@ -46,7 +46,7 @@ namespace SGU.Config
         {
             this.components = new System.ComponentModel.Container();
             this.lblCodProfile = new System.Windows.Forms.Label();
-            this.txtProfile = new Kcms.Controls.talsatorTextBox(this.components);
+            this.txtProfile = new Kcms.Controls.kcmTextBox(this.components);
             this.label2 = new System.Windows.Forms.Label();
             this.label1 = new System.Windows.Forms.Label();
             this.tbGeneral.SuspendLayout();
