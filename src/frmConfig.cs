@@ -276,6 +276,7 @@ namespace SGU
             treeNode2});
             this.trvPermission.Size = new System.Drawing.Size(488, 502);
             this.trvPermission.TabIndex = 1;
+            this.trvPermission.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.trvPermission_AfterCheck);
             this.trvPermission.Click += new System.EventHandler(this.trvPermission_Click);
             this.trvPermission.KeyDown += new System.Windows.Forms.KeyEventHandler(this.trvPermission_KeyDown);
             this.trvPermission.KeyUp += new System.Windows.Forms.KeyEventHandler(this.trvPermission_KeyUp);
@@ -538,14 +539,14 @@ namespace SGU
             try
             {
                 PermissaoAlterada = false;
+                // ListaPermissao holds the permissions of every profile, so switching
+                // profiles needs no further query.
+                ListaPermissao.Clear();
                 DataSet dsPermissions = DB.AsDataset(@"SELECT * FROM USR_PERMISSIONS");
                 if ((dsPermissions != null) && (dsPermissions.Tables.Count > 0))
                 {
                     if (dsPermissions.Tables[0].Rows.Count > 0)
                     {
-                        // ListaPermissao holds the permissions of every profile, so switching
-                        // profiles needs no further query.
-                        ListaPermissao.Clear();
                         _Permissoes P;
 
                         for (int i = 0; i < dsPermissions.Tables[0].Rows.Count; i++)
@@ -1460,9 +1461,8 @@ namespace SGU
                     trvUser.SelectedNode = trvUser.Nodes[0];
                     lblPermissoes.Text = "Permissoes de acesso do perfil \"" + NodeToTextProfile() + "\"";
                     int IDProfile = NodeToIDProfile();
-                    // UltimoSelectProfile stays 0 here, so the first click on a profile reloads
-                    // the checkboxes without offering to save.
                     VerificaPermissoes(IDProfile, trvPermission.Nodes);
+                    UltimoSelectProfile = IDProfile;
                 }
             }
             catch (Exception ex)
@@ -1531,15 +1531,14 @@ namespace SGU
                             // the tag of the original node.
                             TransfereUsuario(NodeToIDUser(TN_Origem), NodeToIDProfile(TN_Target));
 
-
-                            // This shows the target profile's permissions without offering to save
-                            // and without updating UltimoSelectProfile.
-                            VerificaPermissoes(NodeToIDProfile(TN_Target), trvPermission.Nodes);
-
                             //Remove o Nó de origem da TreeView
                             TN_Origem.Remove();
                             //Seleciona o Nó movido
                             ((TreeView)sender).SelectedNode = TN_Novo;
+
+                            // With the moved node selected, this offers to save pending ticks and
+                            // shows the target profile's permissions.
+                            VerificaPermissoes(NodeToIDProfile(TN_Target));
                         }                        
                     }
                 }
@@ -1595,14 +1594,13 @@ namespace SGU
         {
             try
             {
-                // With nothing selected, after a rebuild or after the close check cleared the
-                // selection, the first root is selected. UltimoSelectProfile is set to it, so the
-                // comparison below starts from a real profile.
+                // With nothing selected, after a removal or after the close check cleared the
+                // selection, the first root is selected. UltimoSelectProfile keeps the profile
+                // whose permissions are on screen.
                 if (((TreeView)sender).SelectedNode == null)
                 {
                     if (((TreeView)sender).Nodes.Count != 0)
                         ((TreeView)sender).SelectedNode = ((TreeView)sender).Nodes[0];
-                    UltimoSelectProfile = NodeToIDProfile();
                 }
                 ((TreeView)sender).SelectedNode = ((TreeView)sender).GetNodeAt(e.X, e.Y);
                 if (((TreeView)sender).SelectedNode == null)
@@ -1631,10 +1629,11 @@ namespace SGU
             try
             {
                 ApplyProfiles();
-                // If no node is selected after the rebuild, this returns 0 and every checkbox is
-                // cleared.
-                int IDProfile = NodeToIDProfile();
-                VerificaPermissoes(IDProfile, trvPermission.Nodes);
+                // As on Load, the first profile is selected and shown, after pending ticks are
+                // offered for saving.
+                if (trvUser.Nodes.Count != 0)
+                    trvUser.SelectedNode = trvUser.Nodes[0];
+                VerificaPermissoes();
             }
             catch (Exception ex)
             {
@@ -1815,6 +1814,16 @@ namespace SGU
 
         }
 
+        /// <summary>
+        /// A user's own toggle (by mouse or keyboard) is a change to save, even when MarcarPais and
+        /// DesmarcarFilhos change no other node. Ticks set by the code come with Action Unknown.
+        /// </summary>
+        private void trvPermission_AfterCheck(object sender, TreeViewEventArgs e)
+        {
+            if (e.Action != TreeViewAction.Unknown)
+                PermissaoAlterada = true;
+        }
+
         private void trvPermission_MouseUp(object sender, MouseEventArgs e)
         {
             try
@@ -1822,8 +1831,8 @@ namespace SGU
                 if (trvPermission.SelectedNode != null)
                 {
                     // chkDown was captured in trvPermission_MouseDown. Comparing it here catches a
-                    // direct toggle, which MarcarPais and DesmarcarFilhos do not flag when no
-                    // other node changes.
+                    // direct toggle where the box changes after MouseDown; on Mono it changes
+                    // before, and trvPermission_AfterCheck flags it.
                     if (chkDown != trvPermission.SelectedNode.Checked)
                         PermissaoAlterada = true;
 
