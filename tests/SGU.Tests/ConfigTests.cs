@@ -339,7 +339,7 @@ namespace SGU.Tests
             Assert.True(form.Visible);
             Sql("UPDATE USR_USERS SET ISACTIVE = 'S'");
             form.Close();
-            Assert.False(form.Visible);
+            Assert.True(form.IsDisposed);
         }
     }
 }

@@ -93,15 +93,19 @@ namespace SGU.Tests
             Send(c, 0x0202, 0, (y << 16) | x);
         }
 
-        /// <summary>Sends a key press (down and up) through the control's own message handling.</summary>
+        /// <summary>Sends a key press (down and up) as the message loop does: the form's command keys first.</summary>
         protected static void Key(Control c, Keys key)
         {
-            Send(c, 0x0100, (int)key, 1);
+            Message down = Message.Create(c.Handle, 0x0100, (IntPtr)key, (IntPtr)1);
+            if (!c.PreProcessMessage(ref down))
+                Send(c, 0x0100, (int)key, 1);
             Send(c, 0x0101, (int)key, 1);
         }
 
         private static void Send(Control c, int msg, int wParam, int lParam)
         {
+            if (c.IsDisposed)
+                return;
             Message m = Message.Create(c.Handle, msg, (IntPtr)wParam, (IntPtr)lParam);
             typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { m });
             Application.DoEvents();
