@@ -17,7 +17,6 @@ namespace SGU
         [STAThread]
         public static void Main(string[] args)
         {
-            Application.EnableVisualStyles();
             Connect(ConfigurationManager.ConnectionStrings["SGU"].ConnectionString);
             if (args.Length > 0 && args[0] == "senhas")
                 Application.Run(new Cadastro.DefinicoesSenhas());

@@ -201,7 +201,7 @@ namespace SGU.Cadastro
             this.cboPerfil.Location = new System.Drawing.Point(9, 151);
             this.cboPerfil.Name = "cboPerfil";
             this.cboPerfil.Size = new System.Drawing.Size(254, 21);
-            this.cboPerfil.TabIndex = 7;
+            this.cboPerfil.TabIndex = 9;
             // 
             // label5
             // 
@@ -218,7 +218,7 @@ namespace SGU.Cadastro
             this.txtColaborador.Name = "txtColaborador";
             this.txtColaborador.SelectedColor = System.Drawing.SystemColors.Info;
             this.txtColaborador.Size = new System.Drawing.Size(120, 20);
-            this.txtColaborador.TabIndex = 9;
+            this.txtColaborador.TabIndex = 7;
             this.txtColaborador.UnSelectedColor = System.Drawing.SystemColors.Window;
             // 
             // chkAtivo
