@@ -87,25 +87,22 @@ namespace SGU.Tests
 
     public class StartTests : FormTest
     {
-        /// <summary>Runs Program.Main and closes the window it opens, giving that window.</summary>
+        /// <summary>Runs Program.Main and closes the window it opens once its loop is idle, giving that window.</summary>
         private static Form Start(params string[] args)
         {
             Form shown = null;
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
+            EventHandler idle = (s, e) =>
             {
-                // Closed on its second sighting, once its Load is over.
                 Form open = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
-                if (open != null && open == shown)
+                if (open != null)
                 {
-                    timer.Stop();
+                    shown = open;
                     open.Close();
                 }
-                shown = open;
             };
-            timer.Start();
+            Application.Idle += idle;
             Program.Main(args);
-            timer.Dispose();
+            Application.Idle -= idle;
             return shown;
         }
 
