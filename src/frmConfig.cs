@@ -1117,6 +1117,7 @@ namespace SGU
                         else Msg.Warning("Erro ao inserir o novo Perfil.");
                     }
                 }
+                FormProfile.Dispose();
             }
             catch (Exception ex)
             {
@@ -1166,29 +1167,28 @@ namespace SGU
                         Cfg = FormUser.User;
                         if (Cfg.Nome.Trim() != "" && Cfg.Senha.Trim() != "")
                         {
-                            // The update runs only when the password still equals the placeholder.
-                            // USER_PWD is not among its fields, so the stored password is kept.
-                            if (Cfg.Senha.Trim() == "**********")
-                            {
-                                DateTime HS = Global.db.DateTimeServer();
-                                Global.sa.Clear();
-                                Global.sa.Table = "USR_USERS";
-                                Global.sa.AddField("USER_NAME", Cfg.Nome);
-                                Global.sa.AddField("ISADMIN", Cfg.Adm ? "S" : "N");
-                                Global.sa.AddField("ISACTIVE", Cfg.Atv ? "S" : "N");
-                                Global.sa.AddField("DEF_PWD_ONLOGIN", Cfg.AltSenhaOnLogin ? "S" : "N");
-                                Global.sa.AddField("DTALTER", enmTypeDateField.Date, HS);
-                                Global.sa.AddField("HRALTER", enmTypeDateField.Time, HS);
+                            DateTime HS = Global.db.DateTimeServer();
+                            Global.sa.Clear();
+                            Global.sa.Table = "USR_USERS";
+                            Global.sa.AddField("USER_NAME", Cfg.Nome);
+                            // A password typed over the placeholder replaces the stored one;
+                            // otherwise USER_PWD is not among the fields and is kept.
+                            if (Cfg.Senha.Trim() != "**********")
+                                Global.sa.AddField("USER_PWD", Criptografy.Crypto(Cfg.Senha));
+                            Global.sa.AddField("ISADMIN", Cfg.Adm ? "S" : "N");
+                            Global.sa.AddField("ISACTIVE", Cfg.Atv ? "S" : "N");
+                            Global.sa.AddField("DEF_PWD_ONLOGIN", Cfg.AltSenhaOnLogin ? "S" : "N");
+                            Global.sa.AddField("DTALTER", enmTypeDateField.Date, HS);
+                            Global.sa.AddField("HRALTER", enmTypeDateField.Time, HS);
 
-                                Global.sa.AddField("ENVIADO", "N");
+                            Global.sa.AddField("ENVIADO", "N");
 
-                                Global.sa.AddField("IDPROFILE", Cfg.Profile);
+                            Global.sa.AddField("IDPROFILE", Cfg.Profile);
 
 
-                                Global.sa.AddField("IDCDCOLABORADORES", Cfg.IdColaborador);
+                            Global.sa.AddField("IDCDCOLABORADORES", Cfg.IdColaborador);
 
-                                bool Exec = Global.sa.Update("where IDUSER=" + Cfg.Cod.ToString());
-                            }
+                            bool Exec = Global.sa.Update("where IDUSER=" + Cfg.Cod.ToString());
                             // A selected profile node means the edited user was its first child,
                             // as in NodeToIDUser.
                             if (trvUser.SelectedNode.Tag.ToString().ToUpper()[0] == 'P')

@@ -42,9 +42,6 @@ namespace SGU.Cadastro
             lblCodUser.Text = User.Cod.ToString();
             txtNome.Text = User.Nome;
             txtSenha.Text = User.Senha;
-            // While editing, the box holds the placeholder that AlterarUsuario checks; temporary
-            // passwords are set in Definições de Senhas.
-            txtSenha.ReadOnly = (StatusForm == Kcms.Models.enmStatusForm.Editando);
             cboPerfil.DataSource = Kcms.Class.Global.db.AsDataset("SELECT IDPROFILE, PROFILE_NAME FROM USR_PROFILE").Tables[0];
             cboPerfil.DisplayMember = "PROFILE_NAME";
             cboPerfil.ValueMember = "IDPROFILE";

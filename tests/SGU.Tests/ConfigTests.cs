@@ -156,13 +156,22 @@ namespace SGU.Tests
         }
 
         [Fact]
-        public void AlterarUsuarioKeepsPasswordAndMovesToNewProfile()
+        public void AlterarUsuarioChangesOrKeepsPasswordAndMovesToNewProfile()
         {
+            Select(Node(users, "U2"));
+            Expect(f =>
+            {
+                Find<TextBox>(f, "txtNome").Text = "BRUNO LIMA";
+                Find<TextBox>(f, "txtSenha").Text = "nova";
+                Click(f, "Confirmar");
+            });
+            Menu(users, "Alterar");
+            Assert.Equal("BRUNO LIMA|" + Kcms.Security.Criptografy.Crypto("nova"), Value("SELECT CONCAT_WS('|', USER_NAME, USER_PWD) FROM USR_USERS WHERE IDUSER = 2"));
+
             Sql("UPDATE USR_USERS SET USER_PWD = 'guardada' WHERE IDUSER = 3");
             Select(Node(users, "U3"));
             Expect(f =>
             {
-                Assert.True(Find<TextBox>(f, "txtSenha").ReadOnly);
                 Find<TextBox>(f, "txtNome").Text = "CARLA SILVA";
                 Find<ComboBox>(f, "cboPerfil").SelectedValue = 1;
                 Find<TextBox>(f, "txtColaborador").Text = "7";
