@@ -45,13 +45,13 @@ namespace SGU
         private System.Windows.Forms.MenuItem mnMarcar;
         private System.Windows.Forms.MenuItem mnDesmarcar;
         private System.Windows.Forms.MenuItem mnMarcarSub;
-        private System.Windows.Forms.MenuItem mnDemarcarSub;
+        private System.Windows.Forms.MenuItem mnDesmarcarSub;
         private System.Windows.Forms.Panel panel6;
         private System.Windows.Forms.Panel panel7;
         private TreeViewDragDrop trvUser;
         private System.Windows.Forms.Label label2;
-        private System.Windows.Forms.MenuItem menuItem3;
-        private System.Windows.Forms.MenuItem menuItem5;
+        private System.Windows.Forms.MenuItem mnAlterar;
+        private System.Windows.Forms.MenuItem mnExcluir;
         private System.Windows.Forms.MenuItem mnInserirUsuario;
         private System.Windows.Forms.MenuItem mnInserirPerfil;
 
@@ -84,8 +84,8 @@ namespace SGU
             this.ccConfig = new System.Windows.Forms.ContextMenu();
             this.mnInserirPerfil = new System.Windows.Forms.MenuItem();
             this.mnInserirUsuario = new System.Windows.Forms.MenuItem();
-            this.menuItem3 = new System.Windows.Forms.MenuItem();
-            this.menuItem5 = new System.Windows.Forms.MenuItem();
+            this.mnAlterar = new System.Windows.Forms.MenuItem();
+            this.mnExcluir = new System.Windows.Forms.MenuItem();
             this.mnAtualizar = new System.Windows.Forms.MenuItem();
             this.imgAccess = new System.Windows.Forms.ImageList(this.components);
             this.panel6 = new System.Windows.Forms.Panel();
@@ -98,7 +98,7 @@ namespace SGU
             this.mnDesmarcar = new System.Windows.Forms.MenuItem();
             this.menuItem1 = new System.Windows.Forms.MenuItem();
             this.mnMarcarSub = new System.Windows.Forms.MenuItem();
-            this.mnDemarcarSub = new System.Windows.Forms.MenuItem();
+            this.mnDesmarcarSub = new System.Windows.Forms.MenuItem();
             this.menuItem4 = new System.Windows.Forms.MenuItem();
             this.mnSalvar = new System.Windows.Forms.MenuItem();
             this.panel4 = new System.Windows.Forms.Panel();
@@ -182,8 +182,8 @@ namespace SGU
             this.ccConfig.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.mnInserirPerfil,
             this.mnInserirUsuario,
-            this.menuItem3,
-            this.menuItem5,
+            this.mnAlterar,
+            this.mnExcluir,
             this.mnAtualizar});
             // 
             // mnInserirPerfil
@@ -196,19 +196,19 @@ namespace SGU
             // 
             this.mnInserirUsuario.Index = 1;
             this.mnInserirUsuario.Text = "Inserir Usuário";
-            this.mnInserirUsuario.Click += new System.EventHandler(this.menuItem2_Click);
+            this.mnInserirUsuario.Click += new System.EventHandler(this.mnInserirUsuario_Click);
             // 
-            // menuItem3
+            // mnAlterar
             // 
-            this.menuItem3.Index = 2;
-            this.menuItem3.Text = "Alterar";
-            this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click);
+            this.mnAlterar.Index = 2;
+            this.mnAlterar.Text = "Alterar";
+            this.mnAlterar.Click += new System.EventHandler(this.mnAlterar_Click);
             // 
-            // menuItem5
+            // mnExcluir
             // 
-            this.menuItem5.Index = 3;
-            this.menuItem5.Text = "Excluir";
-            this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
+            this.mnExcluir.Index = 3;
+            this.mnExcluir.Text = "Excluir";
+            this.mnExcluir.Click += new System.EventHandler(this.mnExcluir_Click);
             // 
             // mnAtualizar
             // 
@@ -290,7 +290,7 @@ namespace SGU
             this.mnDesmarcar,
             this.menuItem1,
             this.mnMarcarSub,
-            this.mnDemarcarSub,
+            this.mnDesmarcarSub,
             this.menuItem4,
             this.mnSalvar});
             // 
@@ -317,11 +317,11 @@ namespace SGU
             this.mnMarcarSub.Text = "Marcar SubItens";
             this.mnMarcarSub.Click += new System.EventHandler(this.mnMarcarSub_Click);
             // 
-            // mnDemarcarSub
+            // mnDesmarcarSub
             // 
-            this.mnDemarcarSub.Index = 4;
-            this.mnDemarcarSub.Text = "Desmarcar SubItens";
-            this.mnDemarcarSub.Click += new System.EventHandler(this.mnDesmarcarSub_Click);
+            this.mnDesmarcarSub.Index = 4;
+            this.mnDesmarcarSub.Text = "Desmarcar SubItens";
+            this.mnDesmarcarSub.Click += new System.EventHandler(this.mnDesmarcarSub_Click);
             // 
             // menuItem4
             // 
@@ -1646,7 +1646,7 @@ namespace SGU
             InserirPerfil();
         }
 
-        private void menuItem2_Click(object sender, EventArgs e)
+        private void mnInserirUsuario_Click(object sender, EventArgs e)
         {
             try
             {
@@ -1660,12 +1660,12 @@ namespace SGU
             }
             catch (Exception ex)
             {
-                Global.le.Save("Erro: frmConfig.cs, method: menuItem2_Click, original_msg: " + ex.Message);
+                Global.le.Save("Erro: frmConfig.cs, method: mnInserirUsuario_Click, original_msg: " + ex.Message);
             }
 
         }
 
-        private void menuItem3_Click(object sender, EventArgs e)
+        private void mnAlterar_Click(object sender, EventArgs e)
         {
             try
             {
@@ -1676,11 +1676,11 @@ namespace SGU
             }
             catch (Exception ex)
             {
-                Global.le.Save("Erro: frmConfig.cs, method: menuItem3_Click, original_msg: " + ex.Message);
+                Global.le.Save("Erro: frmConfig.cs, method: mnAlterar_Click, original_msg: " + ex.Message);
             }
         }
 
-        private void menuItem5_Click(object sender, EventArgs e)
+        private void mnExcluir_Click(object sender, EventArgs e)
         {
             try
             {
@@ -1691,7 +1691,7 @@ namespace SGU
             }
             catch (Exception ex)
             {
-                Global.le.Save("Erro: frmConfig.cs, method: menuItem5_Click, original_msg: " + ex.Message);
+                Global.le.Save("Erro: frmConfig.cs, method: mnExcluir_Click, original_msg: " + ex.Message);
             }
         }
 
